@@ -324,6 +324,18 @@ namespace RenbeNor
         }
 
         /// <summary>
+        /// Server Setting
+        /// </summary>
+        private void SetServer()
+        {
+            socket = new EasySocketX.EasySocketXX();
+            socket.ServerPort = 5000;
+            socket.OnSConnect += socket_OnSConnect;
+            socket.OnSConnected += socket_OnSConnected;
+            socket.OnSDataReceiveString += socket_OnSDataReceiveString;
+        }
+
+        /// <summary>
         /// 클라이언트에 변경이 있을 땐 리스트 중제
         /// </summary>
         /// <param name="DataID"></param>
