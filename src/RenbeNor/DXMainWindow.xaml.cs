@@ -162,6 +162,11 @@ namespace RenbeNor
             btnWorkOrder.Click += (s, e) =>
             {
                 DXWorkOrder dx = new DXWorkOrder();
+                //장비리스트의 IP를 설비 선택 항목으로
+                for (int i = 0; i < ucIpList.Count; i++)
+                {
+                    dx.cbiot_ip.Items.Add(new DevExpress.Xpf.Editors.ComboBoxEditItem() { Content = ucIpList[i].lbIP.Content, Tag = ucIpList[i].lbIP.Content });
+                }
                 dx.ShowDialog();
             };
             //닫기
@@ -512,6 +517,8 @@ namespace RenbeNor
                             {
                                 lp_errorlog.Write(_recvPacket + " -> SQL ERROR");
                             }
+                            //장비 통신건수 증가
+                            ucIpList.Find(x => x.lbIP.Content.ToString() == m.iot_ip)?.AddCount();
                         }
                         else
                         {
