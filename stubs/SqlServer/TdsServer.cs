@@ -277,22 +277,12 @@ namespace SqlServer
 
         private static void WriteValue(BinaryWriter w, byte[] typeInfo, object value)
         {
+            //INTN: 형식의 길이만큼 리틀 엔디언
             if (typeInfo[0] == 0x26)
             {
                 if (value == null) { w.Write((byte)0); return; }
                 w.Write(typeInfo[1]);
-                if (typeInfo[1] == 1) { w.Write(Convert.ToByte(value)); }
-                else if (typeInfo[1] == 2) { w.Write(Convert.ToInt16(value)); }
-                else if (typeInfo[1] == 4) { w.Write(Convert.ToInt32(value)); }
-                else { w.Write(Convert.ToInt64(value)); }
-            }
-            else if (typeInfo[0] == 0x6F)
-            {
-                if (value == null) { w.Write((byte)0); return; }
-                TimeSpan since = Convert.ToDateTime(value) - new DateTime(1900, 1, 1);
-                w.Write((byte)8);
-                w.Write(since.Days);
-                w.Write((uint)Math.Round((since - TimeSpan.FromDays(since.Days)).TotalMilliseconds * 3 / 10));
+                w.Write(BitConverter.GetBytes(Convert.ToInt64(value)), 0, typeInfo[1]);
             }
             else
             {
