@@ -58,9 +58,8 @@ namespace DXListBox
         /// </summary>
         public void Clear()
         {
-            // logCount is not reset here, so after a clear, once it has passed 100 each new line
-            // removes the previous one.
             _sp.Children.Clear();
+            logCount = 0;
         }
 
         /// <summary>

@@ -22,6 +22,10 @@ namespace RenbeNor
         /// 수집프로그램으로부터 받은 패킷 저장
         /// </summary>
         private string _recvPacket = string.Empty;
+        /// <summary>
+        /// 연결(DataID)별로 아직 '#'을 받지 못한 패킷
+        /// </summary>
+        private Dictionary<string, string> _recvPackets = new Dictionary<string, string>();
 
         public static DXListBox.TMListBox lp_datalog = new DXListBox.TMListBox();
         public static DXListBox.TMListBox lp_systemlog = new DXListBox.TMListBox();
@@ -54,9 +58,9 @@ namespace RenbeNor
                 }
                 else
                 {
-                    // Close is called before InitializeComponent, and the rest of the constructor
-                    // still runs after it.
+                    // 창을 닫고 화면, 타이머, 서버는 만들지 않는다.
                     Close();
+                    return;
                 }
             }
             InitializeComponent();
@@ -293,17 +297,17 @@ namespace RenbeNor
                     // tick that skips the second misses that day's sync.
                     if (DateTime.Now.ToString("HHmmss") == cbSyncTime.Text + "0000")
                     {
-                        // Counts are cleared at the sync hour only when sync is turned on, but the
-                        // time broadcast itself is sent whatever the checkbox says.
+                        // Counts are cleared and the time broadcast is sent at the sync hour only
+                        // when sync is turned on.
                         if (cbIsSync.IsChecked == true)
                         {
                             for (int i = 0; i < ucIpList.Count; i++)
                             {
                                 ucIpList[i].lbCount.Content = "0";
                             }
+                            int cc = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
+                            lp_systemlog.Write("Client Async Complete! (" + cc + "/" + socket.SConnectedCount + ")");
                         }
-                        int cc = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
-                        lp_systemlog.Write("Client Async Complete! (" + cc + "/" + socket.SConnectedCount + ")");
                     }
                     // The displayed production counts are always cleared at 08:00:00, whatever the
                     // sync setting.
@@ -444,13 +448,15 @@ namespace RenbeNor
         /// <param name="OnTimeOut"></param>
         private void socket_OnSDataReceiveString(string DataID, string DataString, int DataSize, int UserDataSize, int UserDataPoint, bool OnTimeOut)
         {
+            // 이 연결이 전에 받다 만 패킷을 이어서 조립한다.
+            _recvPacket = _recvPackets.TryGetValue(DataID, out string recvPacket) ? recvPacket : string.Empty;
             try
             {
                 for (int i = 0; i < DataSize; i++)
                 {
                     // Packets are framed by '$' and '#'. A '$' discards any partial packet and
                     // starts a new one, so a packet split across several receive calls is rebuilt
-                    // in _recvPacket, which is shared by all connections.
+                    // in _recvPacket, kept per connection in _recvPackets.
                     if (DataString[i] == '$')
                     {
                         _recvPacket = string.Empty;
@@ -464,9 +470,8 @@ namespace RenbeNor
                         RenbeNor.LIB.saveAsFile.Write(_recvPacket);
 
                         // Packets whose second character is "G" are logged and saved but not
-                        // answered. The return also skips any bytes still left in this chunk after
-                        // the '#'.
-                        if (_recvPacket.Substring(1, 1) == "G") { return; }
+                        // answered; the bytes after the '#' in this chunk are still read.
+                        if (_recvPacket.Substring(1, 1) == "G") { continue; }
                         // Layout used below: [1..3] command, [4..5] two-digit active number, [6]
                         // signal character, [7..20] 14-digit timestamp. A packet too short for
                         // these offsets throws and is reported only in the error log.
@@ -534,6 +539,10 @@ namespace RenbeNor
             catch (Exception ex)
             {
                 lp_errorlog.Write("socket_OnSDataReceiveString() -> " + ex.Message);
+            }
+            finally
+            {
+                _recvPackets[DataID] = _recvPacket;
             }
         }
     }

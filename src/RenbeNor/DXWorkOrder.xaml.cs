@@ -37,7 +37,7 @@ namespace RenbeNor
                 entity.wo_dt = DateTime.Now.ToString("yyyy-MM-dd");
                 entity.mc_nm = cbiot_ip.Text.ToString();
                 // SelectedItem is cast without a null check; with nothing selected this throws and
-                // the empty catch below drops the click with no message.
+                // the catch below shows the error.
                 entity.iot_ip = ((ComboBoxEditItem)cbiot_ip.SelectedItem).Tag.ToString();
 
                 if(temodel_nm.Text == "")
@@ -54,7 +54,7 @@ namespace RenbeNor
                     return;
                 }
                 // The numeric mask with "d" keeps the text to digits, but a value past Int32 range
-                // throws here and is swallowed by the catch.
+                // throws here and the catch shows the error.
                 entity.ext = Convert.ToInt32(teext.Text.ToString());
 
                 // DXProc.Set returns 0 when the procedure reports an error in @sVal or throws;
@@ -71,8 +71,9 @@ namespace RenbeNor
 
                 GetWorkOrder();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("작업지시 등록에 실패하였습니다.\n" + ex.Message, "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -115,6 +115,21 @@ namespace RenbeNor.Tests
         }
 
         [Fact]
+        public void ProcedureErrorGivesTheConnectionBack()
+        {
+            // 풀에 연결이 하나뿐이면, 오류 뒤에 돌려주지 않은 연결 때문에 다음 호출이 실패한다
+            DbMsSQL._mConString += ";Max Pool Size=1;Connect Timeout=3";
+            string strError;
+            int? TotalQuery;
+
+            Assert.Null(Call(eSP.COUNT_SET, new WorkOrder { wo_dt = "2026-12-13" }, out strError, out TotalQuery));
+            Assert.StartsWith("Exception :", strError);
+
+            Call(eSP.WORKORDER_SET, new WorkOrder { wo_dt = "2026-12-13", iot_ip = "127.0.0.1", mc_nm = "127.0.0.1", model_nm = "MODEL-A", ext = 1 }, out strError, out TotalQuery);
+            Assert.Equal("", strError);
+        }
+
+        [Fact]
         public void DT2ListSkipsNullColumnsAndFailsWholeOnBadValue()
         {
             DataTable dt = new DataTable();

@@ -72,12 +72,11 @@ namespace RenbeNor.LIB
         /// <returns></returns>
         public static DataSet mProcDS(eSP procedure, object ModelField, object CommonField, ref string strError, ref int? TotalQuery)
         {
+            // 예외가 나도 finally에서 연결을 풀에 돌려준다.
+            SqlConnection conn = new SqlConnection();
             try
             {
                 _mSqlErrorMsg = "";
-                // The connection is closed only on success; on an exception it is left open for
-                // the pool to reclaim after collection.
-                SqlConnection conn = new SqlConnection();
 
                 conn.ConnectionString = _mConString;
                 conn.Open();
@@ -98,9 +97,8 @@ namespace RenbeNor.LIB
                 mCmd.Fill(dt);
                 strError = mCmd.SelectCommand.Parameters["@sVal"].Value.ToString();
                 object itotalQuery = mCmd.SelectCommand.Parameters["@TotalQuery"].Value;
-                // Convert.ToInt32 on DBNull throws, so a procedure that leaves @TotalQuery unset
-                // lands in the catch, even after Fill succeeded.
-                TotalQuery = Convert.ToInt32(itotalQuery);
+                // 프로시져가 @TotalQuery를 채우지 않으면(DBNull) null로 돌려준다.
+                TotalQuery = itotalQuery == DBNull.Value ? (int?)null : Convert.ToInt32(itotalQuery);
 
                 conn.Close();
 
@@ -113,6 +111,10 @@ namespace RenbeNor.LIB
                 strError = "Exception :" + ex.Message;
                 _mSqlErrorMsg = "Exception :" + ex.Message;
                 return null;
+            }
+            finally
+            {
+                conn.Dispose();
             }
 
         }
