@@ -75,14 +75,9 @@ namespace EasySocketX
             int count = 0;
             foreach (string id in ids)
             {
-                if (Send(id, msg)) { count++; }
+                if (SSendString(id, msg)) { count++; }
             }
             return count;
-        }
-
-        public bool SSendString(string DataID, string msg)
-        {
-            return Send(DataID, msg);
         }
 
         public void SDisconnectAll()
@@ -94,7 +89,7 @@ namespace EasySocketX
             }
         }
 
-        private bool Send(string DataID, string msg)
+        public bool SSendString(string DataID, string msg)
         {
             TcpClient c;
             lock (clients)
