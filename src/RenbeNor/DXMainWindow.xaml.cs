@@ -15,7 +15,7 @@ namespace RenbeNor
 {
     public partial class DXMainWindow : DXWindow
     {
-        private DispatcherTimer t;
+        private DispatcherTimer timer;
         private EasySocketX.EasySocketXX socket;
         private static ucIPList item;
         /// <summary>
@@ -86,7 +86,7 @@ namespace RenbeNor
             DbMsSQL.setConString(ini_databasePassword.Password, ini_databaseAccount.Text, ini_databaseTable.Text, ini_databaseIP.Text);
             Unloaded += (s, e) =>
             {
-                if (t.IsEnabled) { t.Stop(); }
+                if (timer.IsEnabled) { timer.Stop(); }
                 if (socket.ServerActive) { socket.ServerActive = false; }
             };
 
@@ -160,8 +160,8 @@ namespace RenbeNor
             {
                 // "$011" carries the server time as yyyyMMddHHmmss inside fixed spacing, keeping
                 // the 32-byte packet size used by the devices.
-                int i = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
-                lp_systemlog.Write("Client Async Complete! (" + i + "/" + socket.SConnectedCount + ")");
+                int sendCount = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
+                lp_systemlog.Write("Client Async Complete! (" + sendCount + "/" + socket.SConnectedCount + ")");
             };
             btnWorkOrder.Click += (s, e) =>
             {
@@ -237,12 +237,12 @@ namespace RenbeNor
 
         private void SortList()
         {
-            List<string> xxx = ipList.OrderBy(q => q).ToList();
-            for (int i = 0; i < xxx.Count; i++)
+            List<string> sortedIpList = ipList.OrderBy(q => q).ToList();
+            for (int i = 0; i < sortedIpList.Count; i++)
             {
                 for (int a = 0; a < ucIpList.Count; a++)
                 {
-                    if (xxx[i] == ucIpList[a].lbIP.Content.ToString())
+                    if (sortedIpList[i] == ucIpList[a].lbIP.Content.ToString())
                     {
                         _sp.Children.Remove(ucIpList[a]);
                         ucIpList[a].lbNo.Content = (i + 1).ToString();
@@ -286,9 +286,9 @@ namespace RenbeNor
         {
             try
             {
-                t = new DispatcherTimer();
-                t.Interval = new TimeSpan(0, 0, 1);
-                t.Tick += (s, e) =>
+                timer = new DispatcherTimer();
+                timer.Interval = new TimeSpan(0, 0, 1);
+                timer.Tick += (s, e) =>
                 {
                     lbDate.Content = DateTime.Now.ToString("yyyy년 MM월 dd일");
                     lbTime.Content = DateTime.Now.ToString("HH:mm:ss");
@@ -305,8 +305,8 @@ namespace RenbeNor
                             {
                                 ucIpList[i].lbCount.Content = "0";
                             }
-                            int cc = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
-                            lp_systemlog.Write("Client Async Complete! (" + cc + "/" + socket.SConnectedCount + ")");
+                            int sendCount = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
+                            lp_systemlog.Write("Client Async Complete! (" + sendCount + "/" + socket.SConnectedCount + ")");
                         }
                     }
                     // The displayed production counts are always cleared at 08:00:00, whatever the
@@ -320,15 +320,15 @@ namespace RenbeNor
                         }
                     }
                 };
-                t.Start();
+                timer.Start();
                 lp_systemlog.Write("타이머가 시작되었습니다.");
             }
             catch (Exception er)
             {
                 lp_errorlog.Write("TIMER ERROR: " + er.Message);
                 lp_errorlog.Write("타이머에 문제가 발생하여 종료 후 재시작됩니다.");
-                t.Stop();
-                t.Start();
+                timer.Stop();
+                timer.Start();
             }
         }
 
@@ -368,7 +368,7 @@ namespace RenbeNor
                     return;
                 }
 
-                int qq = 0;
+                int mismatchCount = 0;
                 // The first device is added here. The loop below then finds it already present, so
                 // it is not added twice.
                 if (ipList.Count == 0)
@@ -387,12 +387,12 @@ namespace RenbeNor
                 {
                     if (StringIP != ipList[i])
                     {
-                        qq++;
+                        mismatchCount++;
                     }
-                    // qq counts entries that differ from StringIP. It reaches ipList.Count only on
+                    // mismatchCount counts entries that differ from StringIP. It reaches ipList.Count only on
                     // the last pass when no entry matched, so an unseen IP is added once; the
                     // list's growth ends the loop because i then equals the old Count.
-                    if (qq == ipList.Count)
+                    if (mismatchCount == ipList.Count)
                     {
                         ucCount += 1;
                         item = new ucIPList();
@@ -431,10 +431,10 @@ namespace RenbeNor
             lp_systemlog.Write("[" + SaveDataID + "] Client Connected!");
             // Every new connection triggers a time broadcast to all connected devices, not just
             // the new one.
-            int cc = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
+            int sendCount = socket.SBrodcastMsg(String.Format("$011   {0:yyyyMMddHHmmss}  #", DateTime.Now));
             // Both counts are shown plus one, on the assumption that the connection being accepted
             // is not yet counted in SConnectedCount or reached by the broadcast.
-            lp_systemlog.Write("Client Async Complete! (" + (cc + 1) + "/" + (socket.SConnectedCount + 1) + ")");
+            lp_systemlog.Write("Client Async Complete! (" + (sendCount + 1) + "/" + (socket.SConnectedCount + 1) + ")");
         }
 
         /// <summary>
@@ -517,8 +517,8 @@ namespace RenbeNor
 
                             // A return value of 0 is treated as a failed insert; the packet is
                             // then only in the data log and the log file.
-                            int q = DXProc.Set<ENTITIES.IOTPacket>(eSP.COUNT_SET, m);
-                            if(q == 0)
+                            int nRes = DXProc.Set<ENTITIES.IOTPacket>(eSP.COUNT_SET, m);
+                            if(nRes == 0)
                             {
                                 lp_errorlog.Write(_recvPacket + " -> SQL ERROR");
                             }
