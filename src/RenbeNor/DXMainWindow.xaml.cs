@@ -94,8 +94,7 @@ namespace RenbeNor
             {
                 try
                 {
-                    string LogFilePath = @"C:\POPLog"; //로그 파일 위치
-                    Process.Start(LogFilePath);
+                    Process.Start(saveAsFile.filePath); //로그 파일 위치
                 }
                 catch (Exception ex)
                 {
@@ -467,7 +466,7 @@ namespace RenbeNor
                         _recvPacket += DataString[i];
 
                         lp_datalog.Write(_recvPacket);
-                        RenbeNor.LIB.saveAsFile.Write(_recvPacket);
+                        saveAsFile.Write(_recvPacket);
 
                         // Packets whose second character is "G" are logged and saved but not
                         // answered; the bytes after the '#' in this chunk are still read.
