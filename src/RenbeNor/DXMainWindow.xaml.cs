@@ -229,7 +229,7 @@ namespace RenbeNor
             lp_systemlog.Write("INI - TABLE : " + sb.ToString() + " -> 설정 완료");
 
             Env.GetEnv("TIMESYNC", "ISSYNC", sb);
-            cbIsSync.IsChecked = sb.ToString() == "1" ? true : false;
+            cbIsSync.IsChecked = sb.ToString() == "1";
             Env.GetEnv("TIMESYNC", "SYNCTIME", sb);
             cbSyncTime.Text = sb.ToString();
         }
@@ -484,7 +484,7 @@ namespace RenbeNor
                         //SW버젼
                         else if (_strCMD == "020")
                         {
-                            string s = String.Format("$021                   #");
+                            string s = "$021                   #";
                             socket.SSendString(DataID, s);
                         }
                         //수집 Data

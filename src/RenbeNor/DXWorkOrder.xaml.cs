@@ -35,7 +35,7 @@ namespace RenbeNor
                 // The order date is always the current day, not the date picked in deDateTime, so
                 // a search on another date will not show the new order.
                 entity.wo_dt = DateTime.Now.ToString("yyyy-MM-dd");
-                entity.mc_nm = cbiot_ip.Text.ToString();
+                entity.mc_nm = cbiot_ip.Text;
                 // SelectedItem is cast without a null check; with nothing selected this throws and
                 // the catch below shows the error.
                 entity.iot_ip = ((ComboBoxEditItem)cbiot_ip.SelectedItem).Tag.ToString();
@@ -45,7 +45,7 @@ namespace RenbeNor
                     MessageBox.Show("작업모델이 등록되지 않았습니다.", "알림", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return;
                 }
-                entity.model_nm = temodel_nm.Text.ToString();
+                entity.model_nm = temodel_nm.Text;
                 
 
                 if (teext.Text == "")
@@ -55,7 +55,7 @@ namespace RenbeNor
                 }
                 // The numeric mask with "d" keeps the text to digits, but a value past Int32 range
                 // throws here and the catch shows the error.
-                entity.ext = Convert.ToInt32(teext.Text.ToString());
+                entity.ext = Convert.ToInt32(teext.Text);
 
                 // DXProc.Set returns 0 when the procedure reports an error in @sVal or throws;
                 // anything else counts as success.
@@ -88,14 +88,13 @@ namespace RenbeNor
 
                 WorkOrder entity = new WorkOrder();
                 entity.wo_dt = deDateTime.DateTime.ToString("yyyy-MM-dd");
-                List<WorkOrder> List = DXProc.Get(eSP.WORKORDER_GET, entity);
-                if (List == null)
+                List<WorkOrder> OrderList = DXProc.Get(eSP.WORKORDER_GET, entity);
+                if (OrderList == null)
                 {
                     MessageBox.Show("데이터 조회에 실패했습니다. 네트워크 상태를 확인 해 주세요.", "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
 
-                List<WorkOrder> OrderList = List;
                 // An empty date is reported with an error icon even though the query itself
                 // worked.
                 if(OrderList.Count == 0)

@@ -65,9 +65,7 @@ namespace RenbeNor.LIB
 
                 // With a null table the row loop in mDT2List throws, its catch returns null, and
                 // callers read null as a failed query while an empty list means no rows.
-                List<T> List = DbMsSQL.mDT2List<T>(dt);
-
-                return List;
+                return DbMsSQL.mDT2List<T>(dt);
             }
             catch
             {
