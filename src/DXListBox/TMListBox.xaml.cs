@@ -1,10 +1,6 @@
 using System;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using System.Data.SqlClient;
-using RenbeNor;
 
 namespace DXListBox
 {

@@ -4,7 +4,6 @@ using RenbeNor.LIB;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace RenbeNor
 {
