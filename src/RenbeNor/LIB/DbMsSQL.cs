@@ -91,10 +91,10 @@ namespace RenbeNor.LIB
                     mCmd.SelectCommand.Parameters.Add(param);
                 }
 
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
 
                 // Output parameters are only readable after Fill has finished reading the results.
-                mCmd.Fill(dt);
+                mCmd.Fill(ds);
                 strError = mCmd.SelectCommand.Parameters["@sVal"].Value.ToString();
                 object itotalQuery = mCmd.SelectCommand.Parameters["@TotalQuery"].Value;
                 // 프로시져가 @TotalQuery를 채우지 않으면(DBNull) null로 돌려준다.
@@ -102,7 +102,7 @@ namespace RenbeNor.LIB
 
                 conn.Close();
 
-                return dt;
+                return ds;
 
 
             }
