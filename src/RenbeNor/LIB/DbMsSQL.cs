@@ -100,8 +100,6 @@ namespace RenbeNor.LIB
                 // 프로시져가 @TotalQuery를 채우지 않으면(DBNull) null로 돌려준다.
                 TotalQuery = itotalQuery == DBNull.Value ? (int?)null : Convert.ToInt32(itotalQuery);
 
-                conn.Close();
-
                 return ds;
 
 
