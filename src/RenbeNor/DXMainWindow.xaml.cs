@@ -19,10 +19,6 @@ namespace RenbeNor
         private EasySocketX.EasySocketXX socket;
         private static ucIPList item;
         /// <summary>
-        /// 수집프로그램으로부터 받은 패킷 저장
-        /// </summary>
-        private string _recvPacket = string.Empty;
-        /// <summary>
         /// 연결(DataID)별로 아직 '#'을 받지 못한 패킷
         /// </summary>
         private Dictionary<string, string> _recvPackets = new Dictionary<string, string>();
@@ -448,7 +444,7 @@ namespace RenbeNor
         private void socket_OnSDataReceiveString(string DataID, string DataString, int DataSize, int UserDataSize, int UserDataPoint, bool OnTimeOut)
         {
             // 이 연결이 전에 받다 만 패킷을 이어서 조립한다.
-            _recvPacket = _recvPackets.TryGetValue(DataID, out string recvPacket) ? recvPacket : string.Empty;
+            string _recvPacket = _recvPackets.TryGetValue(DataID, out string recvPacket) ? recvPacket : string.Empty;
             try
             {
                 for (int i = 0; i < DataSize; i++)
